@@ -53,8 +53,8 @@ namespace Dortevel
                 using (MemoryStream ms = new MemoryStream(Images, 0,
               Images.Length))
                 {
-                    Image image = Image.FromStream(ms, true);
-                    return image;
+                    using (Image image = Image.FromStream(ms, true))
+                        return new Bitmap(image);
                 }
             }
             catch (Exception ex)
@@ -87,8 +87,8 @@ namespace Dortevel
             {
                 using (var imageFile = new MemoryStream(bytes))
                 {
-                    Image img = new Bitmap(imageFile);
-                    return img;
+                    using (Image img = new Bitmap(imageFile))
+                        return new Bitmap(img);
                 }
             }
             catch (Exception ex)
@@ -104,7 +104,8 @@ namespace Dortevel
             try
             {
                 MemoryStream ms = new MemoryStream(data);
-                img = Image.FromStream(ms);
+                using (Image imagen = Image.FromStream(ms))
+                    img = new Bitmap(imagen);
                 ms.Close();
             }
             catch(Exception ex)
@@ -249,12 +250,13 @@ namespace Dortevel
 
         public String getPrinterSelected()
         {
-            RegistryKey getKeyPrint = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\PRINT_SELECTED");
-
-            if (getKeyPrint != null)
-                return getKeyPrint.GetValue("printer").ToString();
-            else
-                return "";
+            using (RegistryKey getKeyPrint = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\PRINT_SELECTED"))
+            {
+                if (getKeyPrint != null)
+                    return getKeyPrint.GetValue("printer").ToString();
+                else
+                    return "";
+            }
         }
 
         public Boolean setConfigPrinters(String Datos)
@@ -300,6 +302,8 @@ namespace Dortevel
 
             if (!isDefaultPrinter)
                 printDocument.PrinterSettings.PrinterName = printer;
+            else
+                printDocument.PrinterSettings.PrinterName = new PrinterSettings().PrinterName;
 
             if (esConDrivers == 0 || width == 0)
             {
@@ -345,6 +349,7 @@ namespace Dortevel
                 esImprimirVariasVeces = false;
 
                 heightPapel = 0;
+                esImprimir = false;
 
                 printDocument.DefaultPageSettings.PaperSize = new PaperSize("Custom", 0, 0);
                 printDocument.Print();
@@ -387,6 +392,7 @@ namespace Dortevel
 
         private void PrintEtiquetasTexto(System.Drawing.Printing.PrintPageEventArgs e)
         {
+            yLineaSiguiente = 0;
             if (ExisteEtiqueta("<parrafo>"))
             {
                 String[] etiquetasTexto = this.texto.Split(new String[] { "<parrafo>" }, StringSplitOptions.None);
@@ -424,8 +430,8 @@ namespace Dortevel
                         String pedazoTotal = text.Substring(contSubstr, maxcharr);
                         int posicionDivisor = pedazoTotal.LastIndexOf("\n");
 
-                        int br = maxcharr - posicionDivisor;
-                        maxcharr = posicionDivisor != -1 ? (posicionDivisor - 1) : maxcharr;
+                        int br = posicionDivisor > 0 ? maxcharr - posicionDivisor : 0;
+                        maxcharr = posicionDivisor > 0 ? (posicionDivisor - 1) : maxcharr;
 
                         text = text.Substring(contSubstr, maxcharr);
                         text = cantLast < cantMax ? text : textTotal.Substring(contSubstr, cantMax - contSubstr);
@@ -442,6 +448,8 @@ namespace Dortevel
                     StringFormat stringFormat = new StringFormat();
                     SetAlignText(stringFormat, align);
 
+                    using (stringFormat)
+                    using (SolidBrush brush = new SolidBrush(Color.FromName(colorFuente)))
                     using (Font printFont = new Font(fuente, sizeFuente, (FontStyle)(Enum.Parse(typeof(FontStyle), fontStyle, true))))
                     {
                         SizeF size;
@@ -456,24 +464,26 @@ namespace Dortevel
                         if (height.Equals("NONE"))
                         {
                             if (esImprimir)
-                                e.Graphics.DrawString(text + " ", printFont, new SolidBrush(Color.FromName(colorFuente)), x, y, stringFormat); ;
+                                e.Graphics.DrawString(text + " ", printFont, brush, x, y, stringFormat); ;
                         }
                         else if (height.Length >= 8 && height.Substring(0, 8).Equals("AUTOSIZE"))
                         {
                             heightAdicional = getHeightAdicionalAutoSize(height);
                             if (esImprimir)
-                                e.Graphics.DrawString(text + " ", printFont, new SolidBrush(Color.FromName(colorFuente)), new RectangleF(x, y, width, size.Height + heightAdicional), stringFormat);
+                                e.Graphics.DrawString(text + " ", printFont, brush, new RectangleF(x, y, width, size.Height + heightAdicional), stringFormat);
                         }
                         else
                         {
                             if (esImprimir)
-                                e.Graphics.DrawString(text + " ", printFont, new SolidBrush(Color.FromName(colorFuente)), new RectangleF(x, y, width, numeros.ParseFloat(height)), stringFormat);
+                                e.Graphics.DrawString(text + " ", printFont, brush, new RectangleF(x, y, width, numeros.ParseFloat(height)), stringFormat);
                         }
 
                         yLineaSiguiente = y + getHeightLinea(e, printFont, text) + heightAdicional;
                     }
                 }
             }
+            else
+                esImprimirVariasVeces = false;
 
             //Calcular altura del papel(para impresoras tipo papel continuo)
             heightPapel = yLineaSiguiente + heightAdicional;
@@ -497,10 +507,9 @@ namespace Dortevel
 
                     String dato = getPropiedad("texto", etiqueta, "");
 
-                    Image qrcode = Imagen.getCodigoQr(dato);
-
-                    if (esImprimir && qrcode != null)
-                        e.Graphics.DrawImage(qrcode, new RectangleF(x, y, width, height));
+                    using (Image qrcode = Imagen.getCodigoQr(dato))
+                        if (esImprimir && qrcode != null)
+                            e.Graphics.DrawImage(qrcode, new RectangleF(x, y, width, height));
                 }
             }
         }
@@ -523,10 +532,9 @@ namespace Dortevel
                     String ruta = getPropiedad("ruta", etiqueta, "");
                     String isDeInternet = getPropiedad("internet", etiqueta, "0");
 
-                    Image imag = Imagen.getImagen(ruta, isDeInternet);
-
-                    if (esImprimir && imag != null)
-                        e.Graphics.DrawImage(imag, new RectangleF(x, y, width, height));
+                    using (Image imag = Imagen.getImagen(ruta, isDeInternet))
+                        if (esImprimir && imag != null)
+                            e.Graphics.DrawImage(imag, new RectangleF(x, y, width, height));
                 }
             }
         }
@@ -548,10 +556,9 @@ namespace Dortevel
                     int height = numeros.ParseInt(getPropiedad("height", etiqueta, "0"));
                     String base64 = getPropiedad("Base64", etiqueta, "");
 
-                    Image imag = Imagen.getBase64Image(base64);
-
-                    if (esImprimir && imag != null)
-                        e.Graphics.DrawImage(imag, new RectangleF(x, y, width, height));
+                    using (Image imag = Imagen.getBase64Image(base64))
+                        if (esImprimir && imag != null)
+                            e.Graphics.DrawImage(imag, new RectangleF(x, y, width, height));
                 }
             }
         }
@@ -689,6 +696,7 @@ namespace Dortevel
 
                             if (printDlg.ShowDialog() == DialogResult.OK)
                             {
+                                doc.PrintSettings.PrinterName = printDlg.PrinterSettings.PrinterName;
                                 doc.Print();
                             }
                         }
@@ -708,7 +716,7 @@ namespace Dortevel
         {
             using (WebClient wc = new WebClient())
             {
-                String urlCabecera = "https://pagos.example/printPDF.php?6AVX";
+                String urlCabecera = url;
                 byte[] data = wc.DownloadData(urlCabecera);
 
                 String html = System.Text.Encoding.UTF8.GetString(data);

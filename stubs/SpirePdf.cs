@@ -1,6 +1,6 @@
-// Stand-in for Spire.PDF: loads a PDF document from a stream and prints it on the default
-// printer through CUPS (lp). HTML layout is a renderer's work: LoadFromHTML keeps the markup
-// and the settings and lays out nothing.
+// Stand-in for Spire.PDF: loads a PDF document from a stream and prints it through CUPS (lp), on
+// the printer named in its print settings, else on the default printer. HTML layout is a
+// renderer's work: LoadFromHTML keeps the markup and the settings and lays out nothing.
 using System;
 using System.Diagnostics;
 using System.IO;
@@ -43,7 +43,8 @@ namespace Spire.Pdf
 
         public void Print()
         {
-            ProcessStartInfo info = new ProcessStartInfo("lp", "-s") { UseShellExecute = false, RedirectStandardInput = true };
+            String destino = String.IsNullOrEmpty(PrintSettings.PrinterName) ? "" : " -d \"" + PrintSettings.PrinterName + "\"";
+            ProcessStartInfo info = new ProcessStartInfo("lp", "-s" + destino) { UseShellExecute = false, RedirectStandardInput = true };
             using (Process lp = Process.Start(info))
             {
                 lp.StandardInput.BaseStream.Write(datos, 0, datos.Length);
@@ -85,6 +86,8 @@ namespace Spire.Pdf.Print
     {
         private PdfSinglePageScalingMode pageScalingMode;
         private Boolean autoPortraitOrLandscape;
+
+        public String PrinterName { get; set; }
 
         public void SelectSinglePageLayout(PdfSinglePageScalingMode pageScalingMode, Boolean autoPortraitOrLandscape)
         {

@@ -63,6 +63,27 @@ namespace Dortevel.Tests
             }
         }
 
+        // Draws each page on a bitmap of its own, whatever the paper's size.
+        private class Hojas : PrintController
+        {
+            public List<Bitmap> paginas = new List<Bitmap>();
+
+            public override Graphics OnStartPage(PrintDocument document, PrintPageEventArgs e)
+            {
+                paginas.Add(new Bitmap(400, 400));
+                Graphics g = Graphics.FromImage(paginas.Last());
+                g.Clear(Color.White);
+                return g;
+            }
+        }
+
+        // The jobs sent to the printer, done or not.
+        private static int trabajosEn(String impresora)
+        {
+            Process lpstat = Process.Start(new ProcessStartInfo("lpstat", "-W all -o " + impresora) { UseShellExecute = false, RedirectStandardOutput = true });
+            return lpstat.StandardOutput.ReadToEnd().Split('\n').Count(linea => linea.StartsWith(impresora + "-"));
+        }
+
         // Waits for a copy from the PDF printer, made after the files listed, that holds the text.
         private static Boolean impreso(String[] antes, String texto)
         {
@@ -116,9 +137,17 @@ namespace Dortevel.Tests
             documento(printer).BeginPrint += (sender, e) => trabajos++;
 
             String texto = String.Concat(Enumerable.Range(0, 45).Select(i => "linea " + i.ToString("00") + new String('.', 40) + "\r\n"));
-            printer.print("<parrafo><texto>" + texto + "</texto>", "", 0, 0, 0);
-
-            Assert.Equal(3, trabajos);
+            // A ticket with no paragraph, a line longer than a job, a last job that starts at its only line break.
+            var casos = new[] { Tuple.Create("<parrafo><texto>" + texto + "</texto>", 3), Tuple.Create("<codigoQr><texto>venta 7</texto>", 1),
+                Tuple.Create("<parrafo><texto>" + new String('a', 1500) + "</texto>", 2), Tuple.Create("<parrafo><texto>" + texto.Substring(0, 1000) + "fin</texto>", 2) };
+            foreach (var caso in casos)
+            {
+                trabajos = 0;
+                Thread hilo = new Thread(() => printer.print(caso.Item1, "", 0, 0, 0)) { IsBackground = true };
+                hilo.Start();
+                Assert.True(hilo.Join(20000), caso.Item1);
+                Assert.Equal(caso.Item2, trabajos);
+            }
         }
 
         [Fact]
@@ -133,11 +162,19 @@ namespace Dortevel.Tests
                 alto = e.Graphics.MeasureString("Uno", new Font("Arial", 8)).Height;
             };
 
-            printer.print("<parrafo><texto>Uno</texto><parrafo><texto>Uno</texto><y>NEXT</y>", "", 1, 300, 20);
+            String ticket = "<parrafo><texto>Uno</texto><parrafo><texto>Uno</texto><y>NEXT</y>";
+            printer.print(ticket, "", 1, 300, 20);
 
             Assert.Equal(2, papeles.Count);
             Assert.Equal(300, papeles[1].Width);
             Assert.Equal((int)(2 * alto + 20), papeles[1].Height);
+
+            // A second call measures without drawing again, then draws the ticket.
+            Hojas hojas = new Hojas();
+            documento(printer).PrintController = hojas;
+            printer.print(ticket, "", 1, 300, 20);
+            Assert.Equal(Rectangle.Empty, tinta(hojas.paginas[0], new Rectangle(0, 0, 400, 400)));
+            Assert.NotEqual(Rectangle.Empty, tinta(hojas.paginas[1], new Rectangle(0, 0, 400, 400)));
         }
 
         [Fact]
@@ -153,32 +190,54 @@ namespace Dortevel.Tests
                 + "3 0 obj<</Type/Page/Parent 2 0 R/MediaBox[0 0 200 100]/Contents 4 0 R/Resources<</Font<</F1 5 0 R>>>>>>endobj\n"
                 + "4 0 obj<</Length 37>>stream\nBT /F1 18 Tf 20 40 Td (Ticket 7) Tj ET\nendstream endobj\n"
                 + "5 0 obj<</Type/Font/Subtype/Type1/BaseFont/Helvetica>>endobj\ntrailer<</Root 1 0 R>>\n%%EOF\n");
-            String pedido = null;
+            List<String> pedidos = new List<String>();
             HttpListener servidor = new HttpListener();
             servidor.Prefixes.Add("http://127.0.0.1:" + puerto + "/");
             servidor.Start();
-            servidor.BeginGetContext(resultado =>
+            AsyncCallback atender = null;
+            atender = resultado =>
             {
                 HttpListenerContext contexto = servidor.EndGetContext(resultado);
-                pedido = contexto.Request.RawUrl;
+                servidor.BeginGetContext(atender, null);
+                pedidos.Add(contexto.Request.RawUrl);
                 contexto.Response.OutputStream.Write(pdf, 0, pdf.Length);
                 contexto.Response.Close();
-            }, null);
+            };
+            servidor.BeginGetContext(atender, null);
             Directory.CreateDirectory(carpetaPdf);
             String[] antes = Directory.GetFiles(carpetaPdf);
 
             new Printer().pdf("http://127.0.0.1:" + puerto + "/ticket.pdf?id=7", true);
+            Assert.True(impreso(antes, "Ticket 7"));
+
+            // Through the print dialog, on the printer chosen there.
+            int enOficina = trabajosEn("Oficina");
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 200 };
+            timer.Tick += (sender, e) =>
+            {
+                Form dialogo = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == "Print");
+                if (dialogo == null)
+                    return;
+                timer.Stop();
+                dialogo.Controls.OfType<GroupBox>().First().Controls.OfType<ComboBox>().Single().SelectedItem = "Oficina";
+                dialogo.Controls.OfType<Button>().First(b => b.Text == "OK").PerformClick();
+            };
+            timer.Start();
+            new Printer().pdf("http://127.0.0.1:" + puerto + "/ticket.pdf?id=8", false);
+            Assert.Equal(enOficina + 1, trabajosEn("Oficina"));
+
+            // The stand-in lays out no HTML, so there is nothing to print.
+            Assert.IsType<IOException>(Record.Exception(() => printPDF.printHTML("http://127.0.0.1:" + puerto + "/ticket.html")));
             servidor.Stop();
 
-            Assert.Equal("/ticket.pdf?id=7&rss=1", pedido);
-            Assert.True(impreso(antes, "Ticket 7"));
+            Assert.Equal(new[] { "/ticket.pdf?id=7&rss=1", "/ticket.pdf?id=8&rss=1", "/ticket.html" }, pedidos);
         }
 
         [Fact]
         public void Impresoras_ListsThemAndReturnsTheChoice()
         {
             Printer printer = new Printer();
-            Assert.Equal("{\"listaImpresoras\":[\"PDF\"]}", printer.getPrintersList());
+            Assert.Equal("{\"listaImpresoras\":[\"PDF\",\"Oficina\"]}", printer.getPrintersList());
 
             foreach (String boton in new[] { "btnAceptar", "btnCancelar" })
             {
