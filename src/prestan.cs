@@ -135,7 +135,6 @@ namespace Dortevel
                 responseUrl = response.ResponseUri.ToString();
 
                 byte[] buffer = new byte[1024];
-                int readed = (int)response.ContentLength;
                 MemoryStream temp = new MemoryStream();
 
                 while (true)
@@ -390,7 +389,7 @@ namespace Dortevel
             imprimirEtiquetas(sender, e);
         }
 
-        private void PrintEtiquetasTexto(System.Drawing.Printing.PrintPageEventArgs e)
+        private void PrintEtiquetasTexto(PrintPageEventArgs e)
         {
             yLineaSiguiente = 0;
             if (ExisteEtiqueta("<parrafo>"))
@@ -452,10 +451,7 @@ namespace Dortevel
                     using (SolidBrush brush = new SolidBrush(Color.FromName(colorFuente)))
                     using (Font printFont = new Font(fuente, sizeFuente, (FontStyle)(Enum.Parse(typeof(FontStyle), fontStyle, true))))
                     {
-                        SizeF size;
-
-                        size = new SizeF();
-                        size = e.Graphics.MeasureString(text, printFont);
+                        SizeF size = e.Graphics.MeasureString(text, printFont);
 
                         coordenadasY.Add(y);
 
@@ -464,7 +460,7 @@ namespace Dortevel
                         if (height.Equals("NONE"))
                         {
                             if (esImprimir)
-                                e.Graphics.DrawString(text + " ", printFont, brush, x, y, stringFormat); ;
+                                e.Graphics.DrawString(text + " ", printFont, brush, x, y, stringFormat);
                         }
                         else if (height.Length >= 8 && height.Substring(0, 8).Equals("AUTOSIZE"))
                         {
@@ -622,12 +618,7 @@ namespace Dortevel
 
         private float getHeightLinea(PrintPageEventArgs e, Font printFont, String valor)
         {
-            SizeF size;
-
-            size = new SizeF();
-            size = e.Graphics.MeasureString(valor, printFont);
-
-            return size.Height;
+            return e.Graphics.MeasureString(valor, printFont).Height;
         }
 
         private void SetAlignText(StringFormat stringFormat, String align)
@@ -716,8 +707,7 @@ namespace Dortevel
         {
             using (WebClient wc = new WebClient())
             {
-                String urlCabecera = url;
-                byte[] data = wc.DownloadData(urlCabecera);
+                byte[] data = wc.DownloadData(url);
 
                 String html = System.Text.Encoding.UTF8.GetString(data);
 
