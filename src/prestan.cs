@@ -49,9 +49,9 @@ namespace Dortevel
         {
             try
             {
-                byte[] Images = Convert.FromBase64String(base64String);
-                using (MemoryStream ms = new MemoryStream(Images, 0,
-              Images.Length))
+                byte[] bytes = Convert.FromBase64String(base64String);
+                using (MemoryStream ms = new MemoryStream(bytes, 0,
+              bytes.Length))
                 {
                     using (Image image = Image.FromStream(ms, true))
                         return new Bitmap(image);
@@ -361,7 +361,7 @@ namespace Dortevel
             coordenadasY.Clear();
         }
 
-        private PaperSize SetPaperSize(int rawKind)
+        private PaperSize GetPaperSize(int rawKind)
         {
             PaperSize pkCustomSize = null;
             foreach (PaperSize sizes in printDocument.PrinterSettings.PaperSizes)
@@ -455,7 +455,7 @@ namespace Dortevel
 
                         coordenadasY.Add(y);
 
-                        float heightAdicional = 0;
+                        float heightAdicionalAutoSize = 0;
 
                         if (height.Equals("NONE"))
                         {
@@ -464,9 +464,9 @@ namespace Dortevel
                         }
                         else if (height.Length >= 8 && height.Substring(0, 8).Equals("AUTOSIZE"))
                         {
-                            heightAdicional = getHeightAdicionalAutoSize(height);
+                            heightAdicionalAutoSize = getHeightAdicionalAutoSize(height);
                             if (esImprimir)
-                                e.Graphics.DrawString(text + " ", printFont, brush, new RectangleF(x, y, width, size.Height + heightAdicional), stringFormat);
+                                e.Graphics.DrawString(text + " ", printFont, brush, new RectangleF(x, y, width, size.Height + heightAdicionalAutoSize), stringFormat);
                         }
                         else
                         {
@@ -474,7 +474,7 @@ namespace Dortevel
                                 e.Graphics.DrawString(text + " ", printFont, brush, new RectangleF(x, y, width, numeros.ParseFloat(height)), stringFormat);
                         }
 
-                        yLineaSiguiente = y + getHeightLinea(e, printFont, text) + heightAdicional;
+                        yLineaSiguiente = y + getHeightLinea(e, printFont, text) + heightAdicionalAutoSize;
                     }
                 }
             }
@@ -489,12 +489,12 @@ namespace Dortevel
         {
             if (ExisteEtiqueta("<codigoQr>"))
             {
-                String[] etiquetasTexto = this.texto.Split(new String[] { "<codigoQr>" }, StringSplitOptions.None);
-                int countParrafos = etiquetasTexto.Length;
+                String[] etiquetas = this.texto.Split(new String[] { "<codigoQr>" }, StringSplitOptions.None);
+                int countEtiquetas = etiquetas.Length;
 
-                for (int i = 1; i < countParrafos; i++)
+                for (int i = 1; i < countEtiquetas; i++)
                 {
-                    String etiqueta = etiquetasTexto[i];
+                    String etiqueta = etiquetas[i];
 
                     float x = numeros.ParseFloat(getPropiedad("x", etiqueta, "0"));
                     float y = GetYImagen(getPropiedad("y", etiqueta, "0"));
@@ -514,12 +514,12 @@ namespace Dortevel
         {
             if (ExisteEtiqueta("<image>"))
             {
-                String[] etiquetasTexto = this.texto.Split(new String[] { "<image>" }, StringSplitOptions.None);
-                int countParrafos = etiquetasTexto.Length;
+                String[] etiquetas = this.texto.Split(new String[] { "<image>" }, StringSplitOptions.None);
+                int countEtiquetas = etiquetas.Length;
 
-                for (int i = 1; i < countParrafos; i++)
+                for (int i = 1; i < countEtiquetas; i++)
                 {
-                    String etiqueta = etiquetasTexto[i];
+                    String etiqueta = etiquetas[i];
 
                     float x = numeros.ParseFloat(getPropiedad("x", etiqueta, "0"));
                     float y = GetYImagen(getPropiedad("y", etiqueta, "0"));
@@ -539,12 +539,12 @@ namespace Dortevel
         {
             if (ExisteEtiqueta("<Base64Image>"))
             {
-                String[] etiquetasTexto = this.texto.Split(new String[] { "<Base64Image>" }, StringSplitOptions.None);
-                int countParrafos = etiquetasTexto.Length;
+                String[] etiquetas = this.texto.Split(new String[] { "<Base64Image>" }, StringSplitOptions.None);
+                int countEtiquetas = etiquetas.Length;
 
-                for (int i = 1; i < countParrafos; i++)
+                for (int i = 1; i < countEtiquetas; i++)
                 {
-                    String etiqueta = etiquetasTexto[i];
+                    String etiqueta = etiquetas[i];
 
                     float x = numeros.ParseFloat(getPropiedad("x", etiqueta, "0"));
                     float y = GetYImagen(getPropiedad("y", etiqueta, "0"));
@@ -608,9 +608,9 @@ namespace Dortevel
                 return 0;
         }
 
-        private float getValorAdicional(float valorAdicional, String comandoEvaluar, int signo)
+        private float getValorAdicional(float valorAdicional, String comandoEvaluar, int posicionSigno)
         {
-            if (comandoEvaluar.Substring(signo, 1).Equals("-"))
+            if (comandoEvaluar.Substring(posicionSigno, 1).Equals("-"))
                 valorAdicional = valorAdicional * -1;
 
             return valorAdicional;
